@@ -1,5 +1,4 @@
 using Plugin.Maui.Audio;
-using Windows.Devices.Enumeration;
 
 namespace BansheeConfiguration.Services
 {

@@ -36,4 +36,41 @@ public class ConfigTests : CardTest
         Assert.False(noGlobal.CanBeUsedInFolder("Global"));
         Assert.True(noGlobal.CanBeUsedInFolder("IN3"));
     }
+
+    [Fact]
+    public void TheVolumeOverrideIsWrittenAsOneLineOf200PlusTheValue()
+    {
+        var page = OpenCard("IN3");
+        page.Find("#NoLoopMode").Change(true);
+
+        page.Find("#volumeCheckbox").Change(true);
+        Assert.Equal(["20", "300"], File.ReadAllLines(PathOnCard("IN3", "config.txt")));
+
+        page.Find("input[name=volume]").Change("75");
+        Assert.Equal(["20", "275"], File.ReadAllLines(PathOnCard("IN3", "config.txt")));
+
+        page.Find("#volumeCheckbox").Change(false);
+        Assert.Equal(["20"], File.ReadAllLines(PathOnCard("IN3", "config.txt")));
+        Assert.Empty(Alerts);
+    }
+
+    [Fact]
+    public void ACardsConfigFilesShowAsTickedBoxesAndVolumes()
+    {
+        File.WriteAllLines(PathOnCard("config.txt"), ["1", "250", "x"]);
+        Directory.CreateDirectory(PathOnCard("IN1"));
+        File.WriteAllLines(PathOnCard("IN1", "config.txt"), ["21", "290", "24"]);
+
+        var page = OpenCard();
+        Assert.True(page.Find("#NoMute").HasAttribute("checked"));
+        Assert.True(page.Find("#volumeCheckbox").HasAttribute("checked"));
+        Assert.Equal("50", page.Find("input[name=volume]").GetAttribute("value"));
+
+        ClickTab(page, "IN1");
+        Assert.Equal(["Interruptible", "MomentaryInput"], page.FindAll(".config-item input[checked]").Select(box => box.Id));
+        Assert.Equal("90", page.Find("input[name=volume]").GetAttribute("value"));
+
+        page.Find("#SelfInterruptible").Change(true);
+        Assert.Equal(["21", "24", "22", "290"], File.ReadAllLines(PathOnCard("IN1", "config.txt")));
+    }
 }

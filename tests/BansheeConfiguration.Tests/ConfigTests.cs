@@ -73,4 +73,21 @@ public class ConfigTests : CardTest
         page.Find("#SelfInterruptible").Change(true);
         Assert.Equal(["21", "24", "22", "290"], File.ReadAllLines(PathOnCard("IN1", "config.txt")));
     }
+
+    [Fact]
+    public void LoadingACardWithoutVolumesClearsTheVolumesOfTheCardBefore()
+    {
+        Directory.CreateDirectory(PathOnCard("IN1"));
+        File.WriteAllLines(PathOnCard("IN1", "config.txt"), ["250"]);
+        var page = OpenCard("IN1");
+        Assert.True(page.Find("#volumeCheckbox").HasAttribute("checked"));
+
+        Picker.Folder = Directory.CreateTempSubdirectory("card").FullName;
+        page.Find("#chooseFolder").Click();
+
+        Assert.False(page.Find("#volumeCheckbox").HasAttribute("checked"));
+        page.Find("#NoLoopMode").Change(true);
+        Assert.Equal(["20"], File.ReadAllLines(Path.Combine(Picker.Folder, "IN1", "config.txt")));
+        Directory.Delete(Picker.Folder, true);
+    }
 }

@@ -202,8 +202,9 @@ public partial class ConfigSection : ComponentBase
 
     public void LoadConfiguration()
     {
-        // Volumes is not reset here, so a folder whose file has no volume line keeps the value
-        // from the previous drive.
+        // Every folder starts without a volume override (-1); only a volume line in its file sets
+        // one, so nothing is kept from the previous drive.
+        Volumes = FolderTabs.Folders.ToDictionary(folder => folder, folder => -1);
         Configs = new Dictionary<string, List<string>>();
         Configs["Global"] = new List<string>();
 

@@ -3,9 +3,6 @@ using BansheeConfiguration.Contracts;
 using BansheeConfiguration.Platforms.Linux;
 using Bunit;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Maui;
-using Microsoft.Maui.Controls;
-using Microsoft.Maui.Controls.Internals;
 using Microsoft.Maui.Hosting;
 
 // Application.Current, FilePicker.Default and the launcher's temp folder are shared by all tests.
@@ -22,21 +19,20 @@ public abstract class CardTest : BunitContext
     protected readonly string Card = Directory.CreateTempSubdirectory("card").FullName;
     protected readonly Queue<bool> Answers = new();
     protected readonly List<string> Alerts = new();
+    protected readonly PickedFolder Picker;
     protected readonly MauiApp MauiApp = MauiProgram.CreateMauiApp();
 
     protected CardTest()
     {
+        Picker = new PickedFolder { Folder = Card };
         JSInterop.Mode = JSRuntimeMode.Loose;
-        Services.AddSingleton<IFolderPickerService>(new PickedFolder(Card));
+        Services.AddSingleton<IFolderPickerService>(Picker);
         Services.AddFallbackServiceProvider(MauiApp.Services);
-        var alerts = new ServiceCollection()
-            .AddKeyedSingleton<Func<Page, AlertArguments, Task<bool>>>("Microsoft.Maui.Controls.DisplayAlert", (_, _) => (_, alert) =>
-            {
-                Alerts.Add(alert.Title);
-                return Task.FromResult(Answers.Dequeue());
-            })
-            .BuildServiceProvider();
-        Program.CreateWindow(MauiApp, new MauiContext(alerts));
+        Program.CreateWindow(MauiApp, (_, alert) =>
+        {
+            Alerts.Add(alert.Title);
+            return Task.FromResult(Answers.Dequeue());
+        });
     }
 
     protected string PathOnCard(params string[] parts) => Path.Combine([Card, .. parts]);
@@ -46,21 +42,24 @@ public abstract class CardTest : BunitContext
     {
         var page = Render<Home>();
         page.Find("#chooseFolder").Click();
-        if (folder != "Global")
-        {
-            page.FindAll(".folder-tabs button").Single(tab => tab.TextContent == folder).Click();
-        }
-
+        ClickTab(page, folder);
         return page;
     }
 
-    protected static void WriteSounds(string folder, params int[] numbers)
+    protected static void ClickTab(IRenderedComponent<Home> page, string folder) =>
+        page.FindAll(".folder-tabs button").Single(tab => tab.TextContent == folder).Click();
+
+    protected void WriteSounds(string folder, params int[] numbers)
     {
+        Directory.CreateDirectory(PathOnCard(folder));
         foreach (var number in numbers)
         {
-            File.Copy("sound.mp3", Path.Combine(folder, $"{number:000}.mp3"));
+            File.Copy("sound.mp3", PathOnCard(folder, $"{number:000}.mp3"));
         }
     }
+
+    protected string[] Sounds(string folder) =>
+        Directory.GetFiles(PathOnCard(folder)).Select(Path.GetFileName).Order().ToArray()!;
 
     protected override void Dispose(bool disposing)
     {
@@ -68,8 +67,10 @@ public abstract class CardTest : BunitContext
         Directory.Delete(Card, true);
     }
 
-    private class PickedFolder(string folder) : IFolderPickerService
+    protected class PickedFolder : IFolderPickerService
     {
-        public Task<string?> PickFolderAsync() => Task.FromResult<string?>(folder);
+        public string? Folder { get; set; }
+
+        public Task<string?> PickFolderAsync() => Task.FromResult(Folder);
     }
 }

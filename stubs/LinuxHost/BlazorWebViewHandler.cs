@@ -34,8 +34,6 @@ public class BlazorWebViewHandler : ViewHandler
         </script>
         """;
 
-    private SocketWebViewManager? manager;
-
     protected override void ConnectHandler(object platformView)
     {
         var view = (BlazorWebView)VirtualView;
@@ -45,7 +43,7 @@ public class BlazorWebViewHandler : ViewHandler
         probe.Stop();
 
         var hostPage = Path.Combine(AppContext.BaseDirectory, view.HostPage!);
-        manager = new SocketWebViewManager(MauiContext!.Services, address, Path.GetDirectoryName(hostPage)!, Path.GetFileName(hostPage));
+        var manager = new SocketWebViewManager(MauiContext!.Services, address, Path.GetDirectoryName(hostPage)!, Path.GetFileName(hostPage));
         foreach (var root in view.RootComponents)
         {
             _ = manager.AddRootComponentAsync(root.ComponentType!, root.Selector!, ParameterView.Empty);

@@ -9,7 +9,7 @@ namespace Plugin.Maui.Audio
         IAudioPlayer CreatePlayer(Stream audioStream);
     }
 
-    public interface IAudioPlayer
+    public interface IAudioPlayer : IDisposable
     {
         /// <summary>Raised when playback reaches the end of the sound, not when it is stopped.</summary>
         event EventHandler? PlaybackEnded;
@@ -46,6 +46,8 @@ namespace Plugin.Maui.Audio
             }
 
             public void Stop() => playing?.Cancel();
+
+            public void Dispose() => playing?.Dispose();
         }
     }
 }

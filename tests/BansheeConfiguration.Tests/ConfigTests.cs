@@ -48,6 +48,8 @@ public class ConfigTests : CardTest
 
         page.Find("input[name=volume]").Change("75");
         Assert.Equal(["20", "275"], File.ReadAllLines(PathOnCard("IN3", "config.txt")));
+        page.Find("input[name=volume]").Change("");
+        Assert.Equal(["20", "275"], File.ReadAllLines(PathOnCard("IN3", "config.txt")));
 
         page.Find("#volumeCheckbox").Change(false);
         Assert.Equal(["20"], File.ReadAllLines(PathOnCard("IN3", "config.txt")));

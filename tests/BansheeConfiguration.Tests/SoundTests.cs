@@ -80,6 +80,12 @@ public class SoundTests : CardTest
         page.Find(".play-btn").Click();
         page.WaitForAssertion(() => Assert.Empty(page.FindAll(".play-btn rect")), TimeSpan.FromSeconds(5));
         Assert.False(audio.IsFilePlaying(sound));
+
+        using (File.OpenRead(sound))
+        {
+            page.Find(".play-btn").Click();
+            Assert.True(audio.IsFilePlaying(sound));
+        }
     }
 
     private class PickedFiles(params string[] paths) : IFilePicker

@@ -194,9 +194,14 @@ public partial class ConfigSection : ComponentBase
 
     public void OnVolumeChange(ChangeEventArgs e)
     {
-        // Throws if the box is empty or not a whole number; values above 100 are clamped when
-        // saving.
-        Volumes[CurrentFolder] = int.Parse(e.Value.ToString());
+        // An empty box or a value that is not a whole number is ignored; values above 100 are
+        // clamped when saving.
+        if (!int.TryParse(e.Value?.ToString(), out var volume))
+        {
+            return;
+        }
+
+        Volumes[CurrentFolder] = volume;
         SaveConfiguration();
     }
 

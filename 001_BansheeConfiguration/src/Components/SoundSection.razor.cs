@@ -170,7 +170,8 @@ namespace BansheeConfiguration.Components
                         if (extension == "mp3" || extension == ".mp3")
                         {
                             // Copy without overwrite throws if the name exists; the outer catch
-                            // then logs it and skips the remaining files.
+                            // then skips the remaining files, lists the ones added and tells the
+                            // user.
                             File.Copy(file.FullPath, destination);
                             hasAdded = true;
                             nextNumber++;
@@ -206,6 +207,9 @@ namespace BansheeConfiguration.Components
             catch (Exception ex)
             {
                 Debug.WriteLine($"PickMultipleFilesAsync failed with: {ex.Message}");
+                LoadSoundFiles(true);
+                StateHasChanged();
+                await Application.Current.MainPage.DisplayAlert("Adding Failed", $"Not every sound was added: {ex.Message}", "OK");
             }
         }
 

@@ -26,6 +26,7 @@ namespace BansheeConfiguration.Services
         {
             CurrentPlayingFile = "";
             currentAudioManager?.Stop();
+            currentAudioManager?.Dispose();
             currentAudioManager = null;
             // Passes a null sender so a manual stop runs the same cleanup as a natural end, even
             // when nothing was playing.
@@ -38,11 +39,14 @@ namespace BansheeConfiguration.Services
             // stream closes before this file takes over.
             StopAudio();
 
+            // Read access is enough to play, so read-only files and cards play too.
+            currentFileStream = File.OpenRead(path);
+            currentAudioManager = AudioManager.Current.CreatePlayer(currentFileStream);
+
+            // Set only once the player exists, so a file that fails to open is not reported as
+            // playing.
             CurrentPlayingFile = path;
             stopCallback = onComplete;
-
-            currentFileStream = File.Open(path, FileMode.Open);
-            currentAudioManager = AudioManager.Current.CreatePlayer(currentFileStream);
 
             currentAudioManager.Play();
             // The handler is attached only after Play starts; OnPlayEnd clears the path, calls and

@@ -16,8 +16,8 @@ namespace BansheeConfiguration.Platforms.MacCatalyst
 
         public Task<string> PickFolderAsync()
         {
-            // Completed only by the delegate; if no window is found, nothing is presented and the
-            // task never completes.
+            // Completed by the delegate, or with null when no window is found to present the
+            // picker.
             _tcs = new TaskCompletionSource<string>();
 
             // 1) Folder UTType identifier
@@ -48,7 +48,10 @@ namespace BansheeConfiguration.Platforms.MacCatalyst
                 while (top?.PresentedViewController is not null)
                     top = top.PresentedViewController;
 
-                top?.PresentViewController(picker, animated: true, completionHandler: null);
+                if (top is null)
+                    _tcs.TrySetResult(null);
+                else
+                    top.PresentViewController(picker, animated: true, completionHandler: null);
             });
 
             return _tcs.Task;
@@ -60,6 +63,13 @@ namespace BansheeConfiguration.Platforms.MacCatalyst
         private class FolderPickerDelegate : UIDocumentPickerDelegate
         {
             private readonly TaskCompletionSource<string> _tcs;
+
+            /// <summary>
+            /// The picked folder stays accessible while the app reads and writes in it, until
+            /// another folder is picked.
+            /// </summary>
+            private static NSUrl _accessedUrl;
+
             public FolderPickerDelegate(TaskCompletionSource<string> tcs) => _tcs = tcs;
 
             public override void WasCancelled(UIDocumentPickerViewController controller)
@@ -72,9 +82,8 @@ namespace BansheeConfiguration.Platforms.MacCatalyst
                 if (url != null && url.StartAccessingSecurityScopedResource())
                 {
                     _tcs.TrySetResult(url.Path);
-                    // Access is released right after the path is read, so the caller gets only the
-                    // path string, not an open scope.
-                    url.StopAccessingSecurityScopedResource();
+                    _accessedUrl?.StopAccessingSecurityScopedResource();
+                    _accessedUrl = url;
                 }
                 else _tcs.TrySetResult(null);
             }
@@ -87,7 +96,8 @@ namespace BansheeConfiguration.Platforms.MacCatalyst
                 if (url != null && url.StartAccessingSecurityScopedResource())
                 {
                     _tcs.TrySetResult(url.Path);
-                    url.StopAccessingSecurityScopedResource();
+                    _accessedUrl?.StopAccessingSecurityScopedResource();
+                    _accessedUrl = url;
                 }
                 else _tcs.TrySetResult(null);
             }

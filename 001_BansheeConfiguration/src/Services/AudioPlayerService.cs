@@ -4,7 +4,7 @@ namespace BansheeConfiguration.Services
 {
     public class AudioPlayerService
     {
-        private IAudioPlayer? currentAudioManager { get; set; }
+        private IAudioPlayer? currentAudioPlayer { get; set; }
 
         private Action? stopCallback { get; set; }
 
@@ -25,9 +25,9 @@ namespace BansheeConfiguration.Services
         public void StopAudio()
         {
             CurrentPlayingFile = "";
-            currentAudioManager?.Stop();
-            currentAudioManager?.Dispose();
-            currentAudioManager = null;
+            currentAudioPlayer?.Stop();
+            currentAudioPlayer?.Dispose();
+            currentAudioPlayer = null;
             // Passes a null sender so a manual stop runs the same cleanup as a natural end, even
             // when nothing was playing.
             OnPlayEnd(null, new EventArgs());
@@ -41,17 +41,17 @@ namespace BansheeConfiguration.Services
 
             // Read access is enough to play, so read-only files and cards play too.
             currentFileStream = File.OpenRead(path);
-            currentAudioManager = AudioManager.Current.CreatePlayer(currentFileStream);
+            currentAudioPlayer = AudioManager.Current.CreatePlayer(currentFileStream);
 
             // Set only once the player exists, so a file that fails to open is not reported as
             // playing.
             CurrentPlayingFile = path;
             stopCallback = onComplete;
 
-            currentAudioManager.Play();
+            currentAudioPlayer.Play();
             // The handler is attached only after Play starts; OnPlayEnd clears the path, calls and
             // drops the callback, then closes the stream.
-            currentAudioManager.PlaybackEnded += OnPlayEnd;
+            currentAudioPlayer.PlaybackEnded += OnPlayEnd;
         }
 
         private void OnPlayEnd(object? sender, EventArgs e)

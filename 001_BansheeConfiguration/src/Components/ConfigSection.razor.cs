@@ -214,19 +214,19 @@ public partial class ConfigSection : ComponentBase
         Configs["Global"] = new List<string>();
 
         //Read global config file and extract volume
-        var globalFilePath = System.IO.Path.Combine(CurrentDrive, "config.txt");
-        if (File.Exists(globalFilePath))
+        var configFilePath = System.IO.Path.Combine(CurrentDrive, "config.txt");
+        if (File.Exists(configFilePath))
         {
-            Configs["Global"] = ReadConfigFile(globalFilePath, Volumes, "Global");
+            Configs["Global"] = ReadConfigFile(configFilePath, Volumes, "Global");
         }
 
         //Read all other configs and extract their volumes
         foreach (var folder in FolderTabs.Folders.Skip(1))
         {
-            globalFilePath = System.IO.Path.Combine(CurrentDrive, folder, "config.txt");
-            if (File.Exists(globalFilePath))
+            configFilePath = System.IO.Path.Combine(CurrentDrive, folder, "config.txt");
+            if (File.Exists(configFilePath))
             {
-                Configs[folder] = ReadConfigFile(globalFilePath, Volumes, folder);
+                Configs[folder] = ReadConfigFile(configFilePath, Volumes, folder);
             }
             else
             {

@@ -17,16 +17,16 @@ class Program
         {
             folderPath = Path.Combine(Path.GetTempPath(), "Example Vendor", "Banshee Configuration Utility");
             string zipPath = Path.Combine(folderPath, "BansheeConfiguration.zip");
-            string launcherPath = Path.Combine(folderPath, "BansheeConfiguration.exe");
+            string utilityPath = Path.Combine(folderPath, "BansheeConfiguration.exe");
 
             Console.WriteLine("Launching Banshee Configuration Utility");
 
             if (Directory.Exists(folderPath))
             {
-                // The launcher is checked on its own as well, so a missing executable still forces
+                // The utility is checked on its own as well, so a missing executable still forces
                 // a fresh extract even when every listed hash matches.
-                if (VerifyFileHashes(folderPath) && File.Exists(launcherPath)) {
-                    RunEXE(launcherPath);
+                if (VerifyFileHashes(folderPath) && File.Exists(utilityPath)) {
+                    RunEXE(utilityPath);
                     return;
                 }
 
@@ -45,7 +45,7 @@ class Program
             ZipFile.ExtractToDirectory(zipPath, folderPath);
 
             // Launch the utility
-            RunEXE(launcherPath);
+            RunEXE(utilityPath);
         }
         catch (Exception e)
         {

@@ -1,6 +1,6 @@
 using BansheeConfiguration.Contracts;
 using Microsoft.Maui.Storage;
-using User = Windows.Storage;
+using WindowsStorage = Windows.Storage;
 
 namespace BansheeConfiguration.Platforms.Windows
 {
@@ -13,13 +13,13 @@ namespace BansheeConfiguration.Platforms.Windows
             var nativeWindow = (Microsoft.Maui.MauiWinUIWindow)Microsoft.Maui.Controls.Application.Current.Windows[0].Handler.PlatformView;
             IntPtr winHandle = nativeWindow.WindowHandle;
 
-            var folderPicker = new User.Pickers.FolderPicker();
+            var folderPicker = new WindowsStorage.Pickers.FolderPicker();
 
             // Initialize the folder picker with the window handle (HWND).
             WinRT.Interop.InitializeWithWindow.Initialize(folderPicker, winHandle);
 
             // Set options for your folder picker
-            folderPicker.SuggestedStartLocation = User.Pickers.PickerLocationId.Desktop;
+            folderPicker.SuggestedStartLocation = WindowsStorage.Pickers.PickerLocationId.Desktop;
             // Without at least one filter entry the picker will not open.
             folderPicker.FileTypeFilter.Add("*");
 
